@@ -35,10 +35,8 @@ namespace CustomHitMarker
                 // A new unseeded Random per hit; two hits within the same clock tick can get the
                 // same seed and land at the same offset.
                 System.Random rnd = new System.Random();
-                // Random.Next excludes its upper bound, so each axis gets -5..4; after the 0.1
-                // scale the offset spans -0.5 to 0.4 cells, biased slightly negative.
-                float rdmX = rnd.Next(-5, 5);
-                float rdmZ = rnd.Next(-5, 5);
+                float rdmX = rnd.Next(-5, 6);
+                float rdmZ = rnd.Next(-5, 6);
 
                 Vector3 exactPosition = victim.DrawPos;
                 exactPosition.x += rdmX * 0.1f;
@@ -65,8 +63,8 @@ namespace CustomHitMarker
                 MoteThrown moteThrown = (MoteThrown)(ThingMaker.MakeThing(DRCHM_ThingDefOf.DRCHM_Hitmarker, null));
                 moteThrown.Scale = 0.5f;
                 System.Random rnd = new System.Random();
-                float rdmX = rnd.Next(-5, 5);
-                float rdmZ = rnd.Next(-5, 5);
+                float rdmX = rnd.Next(-5, 6);
+                float rdmZ = rnd.Next(-5, 6);
 
                 Vector3 exactPosition = __instance.DrawPos;
                 exactPosition.x += rdmX * 0.1f;
