@@ -20,7 +20,7 @@ namespace CustomHitMarker
 
     [HarmonyPatch(typeof(DamageWorker))]
     [HarmonyPatch("Apply")]
-    public static class CustomHitMakerA
+    public static class DamageWorkerApplyPatch
     {
         [HarmonyPostfix]
         private static void Postfix(DamageInfo dinfo, Thing victim)
@@ -52,7 +52,7 @@ namespace CustomHitMarker
 
     [HarmonyPatch(typeof(Thing))]
     [HarmonyPatch("TakeDamage")]
-    public static class CustomHitMakerB
+    public static class ThingTakeDamagePatch
     {
         [HarmonyPostfix]
         private static void Postfix(DamageInfo dinfo, Thing __instance)
